@@ -50,6 +50,7 @@ namespace SwitchInstaller
 
                 while (!downloadComplete)
                     await Task.Delay(50);
+                client.Dispose();
 
                 if (!res.Error)
                     res.Succes = true;

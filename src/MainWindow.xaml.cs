@@ -13,7 +13,7 @@ namespace SwitchInstaller
 
         public static string zipFileDestination = @"C:\Program Files (x86)\Garvevel\PosterPro\PosterPro22.zip";
         public static string appDir = @"C:\Program Files (x86)\Garvevel\PosterPro";
-        public static string appDownloadUrl = @"http://downloads.example/dl/PosterPro22.zip";
+        public static string appDownloadUrl = @"https://downloads.example/dl/PosterPro22.zip";
         public static string shortcutAppName = @"\Poster Pro.lnk";    
         public static string shortcutAppDescription = "Poster Pro";  
         public static string exeAppName = "PosterPro22.exe";

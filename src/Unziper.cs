@@ -72,14 +72,17 @@ namespace SwitchInstaller
                             }));
 
                             destinationPath = Path.GetFullPath(Path.Combine(dir, entry.FullName));
-                            if (entry.Length == 0)
+                            if (entry.Name.Length == 0)
                             {
                                 Directory.CreateDirectory(destinationPath);
                             }
                             else
                             {
                                 if (destinationPath.StartsWith(dir, StringComparison.Ordinal))
+                                {
+                                    Directory.CreateDirectory(Path.GetDirectoryName(destinationPath));
                                     entry.ExtractToFile(destinationPath, true);
+                                }
                             }
                         }
 
