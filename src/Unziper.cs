@@ -51,7 +51,6 @@ namespace SwitchInstaller
 
 
 
-                ZipArchiveEntry entryZip = null;
                 string destinationPath = null;
 
                 try
@@ -60,7 +59,6 @@ namespace SwitchInstaller
                     {
                         foreach (var entry in zip.Entries)
                         {
-                            entryZip = (ZipArchiveEntry)entry;
                             axZipSum = axZipSum + 1;
 
 
