@@ -156,7 +156,7 @@ namespace SwitchInstaller
         {
             if (e.PropertyName == "ProgressPercentage")
             {
-                dlProgressBar.Value = (double)loader.ProgressPercentage;                            
+                dlProgressBar.Value = loader.ProgressPercentage;                            
             }
         }
 

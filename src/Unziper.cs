@@ -64,10 +64,10 @@ namespace SwitchInstaller
 
                             percentageInt = (int)(axZipSum * 100 / zip.Entries.Count);
                             Console.WriteLine(entry.ToString() + " " + percentageInt.ToString());
-                            Bar.Dispatcher.Invoke((Action)(() =>
+                            Bar.Dispatcher.Invoke(() =>
                             {
                                 Bar.Value = percentageInt;
-                            }));
+                            });
 
                             destinationPath = Path.GetFullPath(Path.Combine(dir, entry.FullName));
                             if (entry.Name.Length == 0)
