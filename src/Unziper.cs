@@ -28,7 +28,7 @@ namespace SwitchInstaller
         private Result UnzipAcync(MainWindow f)
         {
             Result res = new Result();
-            long axZipSum = 0;
+            long entriesDone = 0;
 
             int percentageInt = 0;          
 
@@ -59,10 +59,10 @@ namespace SwitchInstaller
                     {
                         foreach (var entry in zip.Entries)
                         {
-                            axZipSum = axZipSum + 1;
+                            entriesDone = entriesDone + 1;
 
 
-                            percentageInt = (int)(axZipSum * 100 / zip.Entries.Count);
+                            percentageInt = (int)(entriesDone * 100 / zip.Entries.Count);
                             Console.WriteLine(entry.ToString() + " " + percentageInt.ToString());
                             Bar.Dispatcher.Invoke(() =>
                             {
